@@ -199,7 +199,7 @@ public class AudioManager : MonoBehaviour
     }
 
     //간단 Sound 관리
-    public void PlaySimpleSound(string path, float vol, bool ignoreListenerVolume = false)
+    public void PlaySimpleSound(string path, float vol = 1f, bool ignoreListenerVolume = false)
     {
         AudioClip _Clip = (AudioClip)Resources.Load(path);
         PlaySimpleSound(_Clip, vol, ignoreListenerVolume);
@@ -269,7 +269,7 @@ public class AudioManager : MonoBehaviour
         _audioSource.Pause();
     }
 
-    public void PlayBGM(int index, float pitch)
+    public void PlayBGM(int index, float pitch = 1f)
     {
         // A track already playing is left as is, so calling again does not restart it or change
         // its pitch.

@@ -81,7 +81,7 @@ public class GameDataManager : MonoBehaviour
         _currentUnlockBuildingCount = new int[Constants._ageCount];
     }
 
-    public void SaveData(bool isCloud)
+    public void SaveData(bool isCloud = false)
     {
         byte[] bytes = ObjectToByteArray(_playerStat);
         string base64String = Convert.ToBase64String(bytes);

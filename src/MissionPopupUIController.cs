@@ -177,7 +177,7 @@ public class MissionPopupUIController : MonoBehaviour {
 			LoadingUIController._sharedInstance.SetOnOffLoadingUI(true);
 
 			// This defers the next interstitial by far more than the 30 used after a video.
-			IronSourceManager.GetSharedInstance().DelayInterstitial(1000f);
+			AdmobManager.GetSharedInstance().DelayInterstitial(1000f);
 
 			// Only index 6 has a product ID here. Any other index starts no purchase.
 			if(index == 6)
@@ -217,14 +217,14 @@ public class MissionPopupUIController : MonoBehaviour {
 				else {
 					// The first callback plays the level. The second only defers the interstitial
 					// and hides the overlay. The third also shows the Pop_Ads popup.
-					IronSourceManager.GetSharedInstance().ShowVideoAds(delegate () {
+					AdmobManager.GetSharedInstance().ShowVideoAds(delegate () {
 						PlaySceneUIController._sharedInstance.SetOnOffSpecialAgeSelectUI(false);
 						GameDataManager.GetSharedInstance().SetSpeicalAdPlay(true);
 						GameDataManager.GetSharedInstance().SaveData();
 						PlayBoardController._sharedInstance.RegenerateBoard(index);
 						PlaySceneManager._sharedInstance.RegenerateGame();
 						PlaySceneUIController._sharedInstance.SetScore(0);
-						IronSourceManager.GetSharedInstance().DelayInterstitial(30f);
+						AdmobManager.GetSharedInstance().DelayInterstitial(30f);
 						PlayerPrefs.SetInt("PlayByAd", 1);
 						LoadingUIController._sharedInstance.SetOnOffLoadingUI(false);
 						PlaySceneUIController._sharedInstance.AdBalloonCancel();
@@ -235,7 +235,7 @@ public class MissionPopupUIController : MonoBehaviour {
 						NAnalytics.GetSharedInstance().Set("egypt_played_by_ads", analyticsParameters);
 					},
 					delegate () {
-						IronSourceManager.GetSharedInstance().DelayInterstitial(30f);
+						AdmobManager.GetSharedInstance().DelayInterstitial(30f);
 						LoadingUIController._sharedInstance.SetOnOffLoadingUI(false);
 					}, delegate () {
 						LoadingUIController._sharedInstance.SetOnOffLoadingUI(false);

@@ -1203,25 +1203,25 @@ public class PlayBoardController : MonoBehaviour
                 if (_currentMaxLevel == 3)
                 {
                     MinimalJson.JsonObject valueJson = new MinimalJson.JsonObject();
-                    valueJson.Set("level", 3);
+                    valueJson.set("level", 3);
                     NAnalytics.GetSharedInstance().Set("stone_age_building", valueJson);
                 }
                 else if (_currentMaxLevel == 5)
                 {
                     MinimalJson.JsonObject valueJson = new MinimalJson.JsonObject();
-                    valueJson.Set("level", 5);
+                    valueJson.set("level", 5);
                     NAnalytics.GetSharedInstance().Set("stone_age_building", valueJson);
                 }
                 else if (_currentMaxLevel == 7)
                 {
                     MinimalJson.JsonObject valueJson = new MinimalJson.JsonObject();
-                    valueJson.Set("level", 7);
+                    valueJson.set("level", 7);
                     NAnalytics.GetSharedInstance().Set("stone_age_building", valueJson);
                 }
                 else if (_currentMaxLevel == 9)
                 {
                     MinimalJson.JsonObject valueJson = new MinimalJson.JsonObject();
-                    valueJson.Set("level", 9);
+                    valueJson.set("level", 9);
                     NAnalytics.GetSharedInstance().Set("stone_age_building", valueJson);
                 }
             }
@@ -1332,7 +1332,7 @@ public class PlayBoardController : MonoBehaviour
 
     /// <summary>
     /// Needs at least two snapshots. The last one is the current board, so the one before it is
-    /// restored and the last is dropped.
+    /// restored with its score and the last is dropped.
     /// </summary>
     public void UndoPlayBoard()
     {
@@ -1364,6 +1364,8 @@ public class PlayBoardController : MonoBehaviour
             }
 
             _prevBuildingIndexList.RemoveAt(_prevBuildingIndexList.Count - 1);
+            _prevScoreList.RemoveAt(_prevScoreList.Count - 1);
+            _score = _prevScoreList[_prevScoreList.Count - 1];
         }
     }
 
@@ -1398,7 +1400,7 @@ public class PlayBoardController : MonoBehaviour
             {
                 for (int j = 0; j < _mapSize; j++)
                 {
-                    if (building.GetLevel() == Constants._ageBuildingCount[ageIndex])
+                    if (_tileList[i][j].GetBuilding() != null && _tileList[i][j].GetBuilding().GetLevel() == Constants._ageBuildingCount[ageIndex])
                     {
                         _missionBuildingCount++;
                         if (_missionBuildingCount == 2)
@@ -1424,7 +1426,7 @@ public class PlayBoardController : MonoBehaviour
             {
                 for (int j = 0; j < _mapSize; j++)
                 {
-                    if (building.GetLevel() == Constants._ageBuildingCount[ageIndex])
+                    if (_tileList[i][j].GetBuilding() != null && _tileList[i][j].GetBuilding().GetLevel() == Constants._ageBuildingCount[ageIndex])
                     {
                         _missionBuildingCount++;
                         if (_missionBuildingCount == 2)

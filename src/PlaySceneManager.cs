@@ -98,6 +98,8 @@ public class PlaySceneManager : MonoBehaviour
         }
 
         Debug.Log("Controller Default");
+        if (GameDataManager.GetSharedInstance().GetController() == 0)
+            GameDataManager.GetSharedInstance().SetController((int)CONTROLLER.SWIPE);
         
         RegenerateGame();
 	}
@@ -403,12 +405,12 @@ public class PlaySceneManager : MonoBehaviour
             if (!PlayBoardController._sharedInstance.CheckMovable(PlayBoardController.Direction.Upper) &&
                 !PlayBoardController._sharedInstance.CheckMovable(PlayBoardController.Direction.Left))
             {
-                NoMoreMoveUIController._sharedInstnace.SetOnUI(GameDataManager.GetSharedInstance()._playerStat._isAdViewSort);
+                NoMoreMoveUIController._sharedInstance.SetOnUI(GameDataManager.GetSharedInstance()._playerStat._isAdViewSort);
             }
         }
     }
 
-	private void SetOnSortUI () {
+	public void SetOnSortUI () {
 		if (GameDataManager.GetSharedInstance()._playerStat._isAdViewSort == false) {
 			GameDataManager.GetSharedInstance()._playerStat._isAdViewSort = true;
 			GameDataManager.GetSharedInstance().SaveData(false);
