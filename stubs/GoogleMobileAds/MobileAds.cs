@@ -21,7 +21,7 @@ namespace GoogleMobileAds.Api
     public class AdSize
     {
         public static readonly AdSize Banner = new AdSize("banner");
-        public static readonly AdSize MediumRectangle = new AdSize("medium rectangle");
+        public static readonly AdSize MediumRectangle = new AdSize("medium rectangle banner");
 
         readonly string _name;
 
@@ -208,17 +208,17 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
-            EngineHost.Log("[ads] " + _size + " banner shown");
+            EngineHost.Log("[ads] " + _size + " shown");
         }
 
         public void Hide()
         {
-            EngineHost.Log("[ads] " + _size + " banner hidden");
+            EngineHost.Log("[ads] " + _size + " hidden");
         }
 
         public void Destroy()
         {
-            EngineHost.Log("[ads] " + _size + " banner destroyed");
+            EngineHost.Log("[ads] " + _size + " destroyed");
         }
     }
 }
