@@ -19,14 +19,17 @@ public static class GameHost
 
     static bool _registered;
 
-    public static void Start()
+    /// <summary>
+    /// Loads the first scene and runs until the play scene is up and the player is signed in.
+    /// </summary>
+    public static void Start(string firstScene = "StartScene")
     {
         if (!_registered)
         {
             Scenes.Register();
             _registered = true;
         }
-        EngineHost.LoadScene("StartScene");
+        EngineHost.LoadScene(firstScene);
         EngineHost.RunSeconds(1.5f);
     }
 

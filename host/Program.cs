@@ -2,13 +2,14 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Starts the game and reads the player's commands, one a line, until the game quits.
+/// Starts the game (or the scene named on the command line) and reads the player's commands, one a
+/// line, until the game quits.
 /// </summary>
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
-        GameHost.Start();
+        GameHost.Start(args.Length > 0 ? args[0] : "StartScene");
         Console.WriteLine(GameHost.Help);
         Console.WriteLine(GameHost.Describe());
         string line;
