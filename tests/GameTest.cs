@@ -74,6 +74,7 @@ public abstract class GameTest : IDisposable
 
     protected void Restart()
     {
+        PlayerPrefs.Save();
         EngineHost.Reset();
         Start();
     }
