@@ -23,8 +23,9 @@ namespace Servers
             WriteIndented = true
         };
 
-        public static WebApplication Start(int port, string dataFolder, string settingsFile, double lat = 37.5665, double lon = 126.978)
+        public static WebApplication Start(int port, string dataFolder, string settingsFile, double lat = 37.5665, double lon = 126.978, Action<string> print = null)
         {
+            print = print ?? Print;
             // The empty builder reads no appsettings, environment or launch settings and logs nothing.
             WebApplicationBuilder builder = WebApplication.CreateEmptyBuilder(new WebApplicationOptions());
             builder.WebHost.UseKestrelCore();
@@ -52,20 +53,20 @@ namespace Servers
                     if (root.TryGetProperty("order", out JsonElement order) && order.GetInt32() == 0)
                     {
                         gameData.Save(appkey, username, Text(root, "data"));
-                        Print("gamedata save " + username);
+                        print("gamedata save " + username);
                         await Answer(context, "\"ok\"");
                     }
                     else
                     {
                         string stored = gameData.Load(appkey, username);
-                        Print("gamedata load " + username + (stored == null ? " error" : " found"));
+                        print("gamedata load " + username + (stored == null ? " error" : " found"));
                         await Answer(context, stored == null ? "error" : JsonSerializer.Serialize(stored, JsonOptions));
                     }
                 }
                 else if (host == "analytics.example")
                 {
                     string[] parts = path.Trim('/').Split('/');
-                    Print("analytics " + parts[0] + " " + (parts.Length > 1 ? parts[1] : "") + " " + body);
+                    print("analytics " + parts[0] + " " + (parts.Length > 1 ? parts[1] : "") + " " + body);
                     await Answer(context, "{}");
                 }
                 else if (host == "settings.example" && path == "/2048.setting.txt")
@@ -103,7 +104,7 @@ namespace Servers
                         }
                     }
 
-                    Print("webapi " + api + " " + code);
+                    print("webapi " + api + " " + code);
                     await Answer(context, code == 0 ? "{\"code\":0,\"data\":{}}" : "{\"code\":401,\"data\":\"not authorized\"}");
                 }
                 else
