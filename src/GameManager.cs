@@ -642,6 +642,8 @@ public class GameManager : MonoBehaviour
         // Reached right after Authenticate returns, so the flag may clear before the sign-in
         // dialog closes.
         _isLogin = false;
+
+        PostGeoHash();
     }
 
     public void PostGeoHash()
