@@ -5,7 +5,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Game.slnx -v q --nologo -clp:ErrorsOnly
 port=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
-dotnet stubs/Servers/bin/Debug/net10.0/Servers.dll --port "$port" --data server-data > >(sed -u 's/^/[server] /') &
+dotnet stubs/Servers/bin/Debug/net10.0/Servers.dll --port "$port" --data server-data --settings stubs/Servers/2048.setting.txt > >(sed -u 's/^/[server] /') &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
 for attempt in $(seq 100); do

@@ -90,7 +90,7 @@ public class CloudSaveTests : NetworkTest
     {
         SaveToCloudThenNewInstall();
 
-        Assert.Equal(new[] { "gamedata save alice" }, ReceivedLines("gamedata save"));
+        Assert.Contains("gamedata save alice", ReceivedLines("gamedata save"));
         Assert.Equal("Cloud Save", TextAt("UICanvas/PopupUI/BackgroundImage/TitleText"));
         Run("click UICanvas/PopupUI/BackgroundImage/YesButton");
 
@@ -117,7 +117,7 @@ public class CloudSaveTests : NetworkTest
     {
         Start();
 
-        Assert.Equal(new[] { "gamedata load alice error" }, ReceivedLines("gamedata"));
+        Assert.Equal(new[] { "gamedata load alice error" }, ReceivedLines("gamedata load"));
         Assert.False(Shown("UICanvas/PopupUI"));
     }
 

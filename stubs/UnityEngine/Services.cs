@@ -37,11 +37,11 @@ namespace UnityEngine
             public bool authenticated { get; set; }
 
             /// <summary>
-            /// Answers a second later, as a sign-in dialog would, and always succeeds.
+            /// Answers on a later frame, a quarter second later, and always succeeds.
             /// </summary>
             public void Authenticate(Action<bool> callback)
             {
-                Engine.Schedule(1f, () =>
+                Engine.Schedule(0.25f, () =>
                 {
                     authenticated = true;
                     EngineHost.Log("[sign-in] signed in as " + id);
