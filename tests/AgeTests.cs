@@ -54,6 +54,26 @@ public class AgeTests : GameTest
         Assert.False(Stat._isAgeUnlock[2]);
     }
 
+    [Theory]
+    [InlineData(1, new[] { "1 1 . .", ". . . .", ". . . .", ". . . ." }, 1)]
+    [InlineData(5, new[] { "1 1 . . .", ". . . . .", ". . . . .", ". . . . .", ". . . . ." }, 2)]
+    public void AMoveSpawnsLevelOneBuildingsAfterTheStoneAgeAndTwoOnTheFiveByFiveBoard(int ageIndex, string[] saved, int spawned)
+    {
+        ReturningPlayer();
+        Start();
+        Stat._selectedAgeIndex = ageIndex;
+        GameDataManager.GetSharedInstance().SaveData();
+        SavedBoard(0, saved);
+        Restart();
+        Run("click UICanvas/PopupUI/BackgroundImage/YesButton");
+
+        Run("left");
+
+        Assert.Equal("2", Board[0].Split(' ')[0]);
+        Assert.Equal(1, Buildings(2));
+        Assert.Equal(spawned, Buildings(1));
+    }
+
     [Fact]
     public void NoMoreMovesOffersRestartAndOnceTheSort()
     {
