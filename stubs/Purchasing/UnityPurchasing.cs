@@ -19,23 +19,18 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ProductUnavailable,
         UserCancelled,
-        PaymentDeclined,
-        Unknown
+        PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable
+        PurchasingUnavailable
     }
 
     public class ProductDefinition
@@ -227,20 +222,8 @@ namespace UnityEngine.Purchasing.Security
         }
     }
 
-    public interface IPurchaseReceipt
-    {
-        string productID { get; }
-        string transactionID { get; }
-    }
-
     public class CrossPlatformValidator
     {
-        class Receipt : IPurchaseReceipt
-        {
-            public string productID { get; set; }
-            public string transactionID { get; set; }
-        }
-
         public CrossPlatformValidator(string appBundleId)
         {
         }
@@ -248,14 +231,14 @@ namespace UnityEngine.Purchasing.Security
         /// <summary>
         /// Throws IAPSecurityException unless the receipt was issued by this store.
         /// </summary>
-        public IPurchaseReceipt[] Validate(string unityIAPReceipt)
+        public void Validate(string unityIAPReceipt)
         {
             try
             {
                 Dictionary<string, string> fields = JsonSerializer.Deserialize<Dictionary<string, string>>(unityIAPReceipt);
                 string signature = StandInStore.Sign(fields["Payload"] + "/" + fields["TransactionID"], StandInStore._signingKey);
                 if (fields["Store"] == "StandInStore" && fields["Signature"] == signature)
-                    return new IPurchaseReceipt[] { new Receipt { productID = fields["Payload"], transactionID = fields["TransactionID"] } };
+                    return;
             }
             catch (Exception e) when (e is JsonException || e is KeyNotFoundException || e is ArgumentNullException)
             {

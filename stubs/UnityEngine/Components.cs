@@ -18,8 +18,7 @@ namespace UnityEngine
     public enum AudioRolloffMode
     {
         Logarithmic,
-        Linear,
-        Custom
+        Linear
     }
 
     public class AudioSource : Behaviour
@@ -39,7 +38,6 @@ namespace UnityEngine
         public bool ignoreListenerPause { get; set; }
         public bool ignoreListenerVolume { get; set; }
         public AudioRolloffMode rolloffMode { get; set; }
-        public AudioClip lastOneShot { get; private set; }
 
         public bool isPlaying
         {
@@ -66,7 +64,6 @@ namespace UnityEngine
         {
             if (oneShot == null)
                 Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
-            lastOneShot = oneShot;
         }
     }
 

@@ -30,11 +30,6 @@ namespace UnityEngine
             return new Vector2(a.x + b.x, a.y + b.y);
         }
 
-        public static Vector2 operator -(Vector2 a, Vector2 b)
-        {
-            return new Vector2(a.x - b.x, a.y - b.y);
-        }
-
         public static Vector2 operator *(Vector2 a, float d)
         {
             return new Vector2(a.x * d, a.y * d);
@@ -177,11 +172,6 @@ namespace UnityEngine
             get { return new Color(0.5f, 0.5f, 0.5f, 1f); }
         }
 
-        public static Color black
-        {
-            get { return new Color(0f, 0f, 0f, 1f); }
-        }
-
         public static bool operator ==(Color x, Color y)
         {
             return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
@@ -272,16 +262,6 @@ namespace UnityEngine
         public static float deltaTime
         {
             get { return Engine.DeltaTime; }
-        }
-
-        public static float time
-        {
-            get { return (float)Engine._time; }
-        }
-
-        public static int frameCount
-        {
-            get { return Engine._frame; }
         }
     }
 }

@@ -270,7 +270,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform _parent;
         [NonSerialized] internal readonly List<Transform> _children = new List<Transform>();
@@ -362,11 +362,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _children.ToArray().GetEnumerator();
-        }
     }
 
     public class RectTransform : Transform
@@ -440,11 +435,6 @@ namespace UnityEngine
         {
             System.Reflection.MethodInfo method = Engine.FindMethod(GetType(), methodName);
             return StartCoroutine((IEnumerator)method.Invoke(this, method.GetParameters().Length == 0 ? null : new[] { value }));
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
         }
 
         public static void print(object message)

@@ -11,17 +11,12 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
+        Android = 11
     }
 
     public enum SystemLanguage
     {
-        Chinese = 6,
         English = 10,
         French = 14,
         German = 15,
@@ -42,13 +37,11 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         E = 101,
         UpArrow = 273,

@@ -83,12 +83,6 @@ namespace UnityEngine.UI
 
         public Font font { get; set; }
 
-        public int fontSize
-        {
-            get { return _fontSize; }
-            set { _fontSize = value; }
-        }
-
         public float preferredWidth
         {
             get { return _text.Length * _fontSize * 0.5f; }
@@ -139,11 +133,6 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
     public class AsyncOperation
     {
         public bool isDone
@@ -154,13 +143,6 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal static Scene _activeScene;
-
-        public static Scene GetActiveScene()
-        {
-            return _activeScene;
-        }
-
         /// <summary>
         /// Loads at the end of the frame: every object not kept by DontDestroyOnLoad is destroyed
         /// and the scene's builder, registered by the host, builds the new one.

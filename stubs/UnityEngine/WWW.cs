@@ -58,7 +58,6 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             responseHeaders = new Dictionary<string, string>();
             if (RouteAddress == null)
             {
@@ -94,15 +93,9 @@ namespace UnityEngine
             _pending.Add(this);
         }
 
-        public string url { get; private set; }
         public bool isDone { get; private set; }
         public string error { get; private set; }
         public Dictionary<string, string> responseHeaders { get; private set; }
-
-        public byte[] bytes
-        {
-            get { return _bytes; }
-        }
 
         public string text
         {
