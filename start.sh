@@ -3,7 +3,7 @@
 # game's web requests at it, and runs the host, which reads the player's commands.
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build Game.slnx -v q --nologo -clp:ErrorsOnly
+build=$(dotnet build Game.slnx -v q --nologo 2>&1) || { echo "$build"; exit 1; }
 port=$(python3 -c 'import socket; s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])')
 dotnet stubs/Servers/bin/Debug/net10.0/Servers.dll --port "$port" --data server-data --settings stubs/Servers/2048.setting.txt > >(sed -u 's/^/[server] /') &
 server=$!
