@@ -135,10 +135,6 @@ namespace UnityEngine.SceneManagement
 {
     public class AsyncOperation
     {
-        public bool isDone
-        {
-            get { return Engine._pendingScene == null; }
-        }
     }
 
     public static class SceneManager
