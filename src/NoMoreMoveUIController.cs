@@ -63,7 +63,8 @@ public class NoMoreMoveUIController : MonoBehaviour
             });
         });
 
-        SetOffUI();
+        gameObject.SetActive(false);
+        transform.localPosition = new Vector3(0f, 5000f, 0f);
     }
 
     void OnDestroy()
@@ -74,6 +75,8 @@ public class NoMoreMoveUIController : MonoBehaviour
     public void SetOnUI(bool isAdViewSort)
     {
         _sortButton.gameObject.SetActive(!isAdViewSort);
+        if (GameDataManager.GetSharedInstance().GetIsNoAds() == false)
+            AdmobManager.GetSharedInstance().SetOnOffBiggerBannerView(true);
 
         AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/popup");
         gameObject.SetActive(true);
@@ -84,6 +87,8 @@ public class NoMoreMoveUIController : MonoBehaviour
 
     private void SetOffUI()
     {
+        if (GameDataManager.GetSharedInstance().GetIsNoAds() == false)
+            AdmobManager.GetSharedInstance().SetOnOffBiggerBannerView(false);
         gameObject.SetActive(false);
         transform.localPosition = new Vector3(0f, 5000f, 0f);
         AndroidBackButtonManager.GetSharedInstance().RemoveBackButtonEvent(SetOffUI);

@@ -85,7 +85,9 @@ public class AgeTests : GameTest
         Assert.False(Shown("UICanvas/NoMoreMoveUI"));
         Run("left");
         Assert.True(Shown("UICanvas/NoMoreMoveUI/BackgroundImage/SortButton"));
+        Assert.Equal("[ads] medium rectangle banner shown", StandInLog[^1]);
         Run("click UICanvas/NoMoreMoveUI/BackgroundImage/SortButton");
+        Assert.Contains("[ads] medium rectangle banner hidden", StandInLog[^2..]);
         Run("wait 6");
 
         Assert.Equal("3 3 3 3", Board[0]);

@@ -65,6 +65,25 @@ public class SpecialAgeTests : GameTest
     }
 
     [Fact]
+    public void TwoWondersOfTheClassicalAgeClearChinasFirstMission()
+    {
+        ReturningPlayer();
+        Start();
+        Stat._selectedAgeIndex = 1;
+        GameDataManager.GetSharedInstance().SaveData();
+        SavedBoard(0, ". . . .", "10 10 10 10", ". . . .", ". . . .");
+        Restart();
+        Run("click UICanvas/PopupUI/BackgroundImage/YesButton");
+
+        Run("left");
+        Run("wait 3");
+        Run("click UICanvas/UnlockNewAgeUI/BackgroundImage/OkButton");
+
+        Assert.Equal(1, GameDataManager.GetSharedInstance().GetChinaMission1Clear());
+        Assert.True(Shown("UICanvas/ChinaMissionPopupUI/Mission_0/Image_Clear"));
+    }
+
+    [Fact]
     public void OneWonderBuiltAgainDoesNotClearEgyptsFirstMission()
     {
         ReturningPlayer();
