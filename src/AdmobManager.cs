@@ -421,6 +421,7 @@ public class AdmobManager : MonoBehaviour
     {
         print("HandleRewardBasedVideoClosed event received");
 
+        _isRewardedPlaying = false;
         if(_adClosedCallback != null)
         {
             _adClosedCallback();
@@ -428,6 +429,7 @@ public class AdmobManager : MonoBehaviour
 
         StartCoroutine(DelayOnSound());
         // Loads the next rewarded video so later ShowVideoAds calls find one ready.
+        _adFailedCallback = null;
         RequestRewardBasedVideo();
     }
 
@@ -438,8 +440,6 @@ public class AdmobManager : MonoBehaviour
         print(
             "HandleRewardBasedVideoRewarded event received for "
                         + amount.ToString() + " " + type);
-        // The playing flag is cleared on reward, not on close. If the user closes early, the flag
-        // stays true until a later failure or reward.
         _isRewardedPlaying = false;
 
         if(_adFinishCallback != null)

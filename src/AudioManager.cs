@@ -61,6 +61,7 @@ public class AudioManager : MonoBehaviour
         newAudioClipObj.GetComponent<AudioSource>().loop = isLoop;
         newAudioClipObj.name = key;
         newAudioClipObj.GetComponent<AudioSource>().spatialBlend = 0;
+        newAudioClipObj.GetComponent<AudioSource>().volume = volume;
         newAudioClipObj.transform.parent = this.transform;
         // Dictionary.Add throws if the key is already there; remove it first with
         // Remove3DAudioClip.
@@ -166,6 +167,8 @@ public class AudioManager : MonoBehaviour
 		newAudioClipObj.AddComponent< AudioSource >();
 		newAudioClipObj.GetComponent<AudioSource>().clip = audioClip;
 		newAudioClipObj.GetComponent<AudioSource>().loop = isLoop;
+		newAudioClipObj.GetComponent<AudioSource>().volume = volume;
+		newAudioClipObj.GetComponent<AudioSource>().spatialBlend = 1;
 		newAudioClipObj.name = key;
 
 		newAudioClipObj.transform.parent = this.transform;
@@ -183,6 +186,8 @@ public class AudioManager : MonoBehaviour
         newAudioClipObj.GetComponent<AudioSource>().clip = audioClip;
         newAudioClipObj.GetComponent<AudioSource>().loop = isLoop;
         newAudioClipObj.GetComponent<AudioSource>().dopplerLevel = 0;
+        newAudioClipObj.GetComponent<AudioSource>().volume = volume;
+        newAudioClipObj.GetComponent<AudioSource>().spatialBlend = 1;
 
         newAudioClipObj.name = key;
         newAudioClipObj.GetComponent<AudioSource>().minDistance = 5;
@@ -458,10 +463,9 @@ public class AudioManager : MonoBehaviour
     //특정 사운드 키 삭제
     public void Remove3DAudioClip(string keyname)
     {
-        // Only the lookup entry is removed. The GameObject and its AudioSource remain in the
-        // scene.
         if (_audioSourceDictionary.ContainsKey(keyname))
         {
+            Destroy(_audioSourceDictionary[keyname].gameObject);
             _audioSourceDictionary.Remove(keyname);
         }
     }

@@ -100,7 +100,7 @@ public class Constants {
     /// <summary>
     /// Per-age increase added to _santaPercentage.
     /// </summary>
-    public static readonly float[] _santaPlusPercentage = { 0.05f, 0.04f, 0.03f, 0.02f, 0.01f, 0.01f, 0.02f, 0.35f };
+    public static readonly float[] _santaPlusPercentage = { 0.05f, 0.04f, 0.03f, 0.02f, 0.01f, 0.01f, 0.02f, 0.02f };
 
     #endregion
 

@@ -149,10 +149,13 @@ public class EgyptMissionPopupUIController : MonoBehaviour {
                 break;
             case 2:
                 _dailyCheck.fillAmount = 0.666f;
+                _day1Text.color = new Color(0.26f, 0.49f, 0.1f);
                 _day2Text.color = new Color(0.26f, 0.49f, 0.1f);
                 break;
             case 3:
                 _dailyCheck.fillAmount = 1f;
+                _day1Text.color = new Color(0.26f, 0.49f, 0.1f);
+                _day2Text.color = new Color(0.26f, 0.49f, 0.1f);
                 _day3Text.color = new Color(0.26f, 0.49f, 0.1f);
                 break;
         }

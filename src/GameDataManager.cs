@@ -498,15 +498,14 @@ public class GameDataManager : MonoBehaviour
         WWW www = new WWW(connectUrl, body, header);
 
         float progressTime = 0.0f;
-        // Waits for up to about 5 seconds of frame time. On leaving early, error is still null, so
-        // the else branch runs.
+        // Waits for up to about 5 seconds of frame time; an unfinished request is then a failure.
         while (!www.isDone && www.error == null && progressTime < 5f)
         {
             progressTime += Time.deltaTime;
             yield return 0;
         }
 
-        if (www.error != null)
+        if (www.error != null || !www.isDone)
         {
             Debug.LogError(www.error);
             if (failedCallback != null)
@@ -557,7 +556,7 @@ public class GameDataManager : MonoBehaviour
             yield return 0;
         }
 
-        if (www.error != null)
+        if (www.error != null || !www.isDone)
         {
             Debug.LogError("Load Failed : " + www.error);
             if (failedCallback != null)

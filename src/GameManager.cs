@@ -572,6 +572,8 @@ public class GameManager : MonoBehaviour
 
             Social.localUser.Authenticate(success =>
             {
+                _isLogin = false;
+
                 if (success == true)
                 {
                     Debug.Log("Authenticate Success");
@@ -638,10 +640,6 @@ public class GameManager : MonoBehaviour
                             }), null);
                 }), null);
         }
-
-        // Reached right after Authenticate returns, so the flag may clear before the sign-in
-        // dialog closes.
-        _isLogin = false;
 
         PostGeoHash();
     }

@@ -50,8 +50,8 @@ public class LocalPushManager : MonoBehaviour {
 		{
 			LocalNotification notification = new LocalNotification();
 			notification.fireDate = date;
-			notification.alertAction = text;
-			notification.alertBody = title;
+			notification.alertAction = title;
+			notification.alertBody = text;
 			notification.repeatCalendar = CalendarIdentifier.GregorianCalendar;
 			notification.repeatInterval = CalendarUnit.Day;
 			notification.hasAction = false;

@@ -117,8 +117,8 @@ public class MissionPopupUIController : MonoBehaviour {
 			clearCount++;
 		}
 
-		// Counts 1–3 fill the daily bar in thirds and tint only that day's label. Any other value
-		// leaves the prefab's look unchanged.
+		// Counts 1–3 fill the daily bar in thirds and tint the labels of the days done. Any other
+		// value leaves the prefab's look unchanged.
 		switch(PlayerPrefs.GetInt("EgyptMission3Count")) {
 		case 1:
 			_dailyCheck.fillAmount = 0.333f;
@@ -126,10 +126,13 @@ public class MissionPopupUIController : MonoBehaviour {
 			break;
 		case 2:
 			_dailyCheck.fillAmount = 0.666f;
+			_day1Text.color = new Color(0.26f, 0.49f, 0.1f);
 			_day2Text.color = new Color(0.26f, 0.49f, 0.1f);
 			break;
 		case 3:
 			_dailyCheck.fillAmount = 1f;
+			_day1Text.color = new Color(0.26f, 0.49f, 0.1f);
+			_day2Text.color = new Color(0.26f, 0.49f, 0.1f);
 			_day3Text.color = new Color(0.26f, 0.49f, 0.1f);
 			break;
 		}

@@ -74,14 +74,15 @@ public class WebProtocolManager : MonoBehaviour
 			return false;
 		}
 
-        // The api name is the lowercase class name after the last dot, cut at its last 'v' unless
-        // that 'v' is the first character: "WebProtocol.ToServer.Authorize" becomes "authorize",
-        // and "LoginV2" becomes "login".
+        // The api name is the lowercase class name after the last dot, cut at its last 'v' when a
+        // version number follows it: "WebProtocol.ToServer.Authorize" becomes "authorize", and
+        // "LoginV2" becomes "login".
         string apiFunction = request.ToString().ToLower();
         int index = apiFunction.LastIndexOf('.') + 1;
         apiFunction = apiFunction.Substring(index);
         index = apiFunction.LastIndexOf('v');
-        if (index > 0)
+        int version;
+        if (index > 0 && int.TryParse(apiFunction.Substring(index + 1), out version))
         {
             apiFunction = apiFunction.Substring(0, index);
         }

@@ -49,6 +49,21 @@ public class AppTests : GameTest
     }
 
     [Fact]
+    public void ThePauseOfTheSignInDialogShowsNoPausePopup()
+    {
+        ReturningPlayer();
+        Scenes.Register();
+        EngineHost.LoadScene("StartScene");
+        EngineHost.RunSeconds(0.1f);
+        Run("pause");
+        Run("resume");
+        Assert.False(Shown("UICanvas/PauseUI"));
+        Run("wait 1");
+        Run("pause");
+        Assert.True(Shown("UICanvas/PauseUI"));
+    }
+
+    [Fact]
     public void TheGiftPopupAddsABuildingAfterARewardedVideo()
     {
         ReturningPlayer();
@@ -65,6 +80,21 @@ public class AppTests : GameTest
 
         Assert.Equal(1, Buildings(6));
         Assert.False(Shown("UICanvas/LoadingUI"));
+    }
+
+    [Fact]
+    public void AVideoClosedBeforeItsRewardEndsItsPlayAndTheNextLoadsFailureIsNotItsOwn()
+    {
+        ReturningPlayer();
+        Start();
+        int failed = 0;
+        AdmobManager.GetSharedInstance().ShowVideoAds(null, null, () => failed++);
+        Run("wait 1");
+        AdmobManager.GetSharedInstance().HandleRewardBasedVideoClosed(null, EventArgs.Empty);
+        Assert.False(AdmobManager.GetSharedInstance().GetRewardedVideoPlaying());
+
+        AdmobManager.GetSharedInstance().HandleRewardBasedVideoFailedToLoad(null, new GoogleMobileAds.Api.AdFailedToLoadEventArgs { Message = "no fill" });
+        Assert.Equal(0, failed);
     }
 
     [Fact]

@@ -37,9 +37,7 @@ namespace WebProtocol.ToClient
 					if (string.IsNullOrEmpty (cookie))
 						continue;
 
-                    // Substring(0, 4) throws ArgumentOutOfRangeException for any segment shorter
-                    // than four characters, and that exception is not caught here.
-                    if (cookie.Substring(0, 4).ToLower().Equals(_cookieIdentifier))
+                    if (cookie.Length >= 4 && cookie.Substring(0, 4).ToLower().Equals(_cookieIdentifier))
 					{
 						// Only the first 100 characters are kept; a 150-character cookie is cut to
 						// 100.
