@@ -20,15 +20,7 @@ public class NoMoreMoveUIController : MonoBehaviour
             AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/button");
             SetOffUI();
 
-            int ageIndex;
-            if (GameDataManager.GetSharedInstance().GetSpeicalAdPlay())
-                ageIndex = 6;
-            else if (GameDataManager.GetSharedInstance().GetChinaAdPlay())
-                ageIndex = 7;
-            else
-                ageIndex = GameDataManager.GetSharedInstance()._playerStat._selectedAgeIndex;
-
-            PlayBoardController._sharedInstance.RegenerateBoard(ageIndex);
+            PlayBoardController._sharedInstance.RegenerateBoard(PlaySceneUIController._sharedInstance.GetPlayAgeIndex());
             PlaySceneManager._sharedInstance.RegenerateGame();
             PlaySceneUIController._sharedInstance.SetScore(0);
         });

@@ -423,21 +423,7 @@ public class PlaySceneManager : MonoBehaviour
     {
         // The cooldown is an absolute target, not a count of remaining moves. For example, at move
         // 12 with a gap of 30, Santa becomes eligible from move 42.
-        int ageIndex;
-        if (GameDataManager.GetSharedInstance().GetSpeicalAdPlay())
-        {
-            ageIndex = 6;
-        }
-        else if (GameDataManager.GetSharedInstance().GetChinaAdPlay())
-        {
-            ageIndex = 7;
-        }
-        else
-        {
-            ageIndex = GameDataManager.GetSharedInstance()._playerStat._selectedAgeIndex;
-        }
-
-        _santaCoolTime = _moveCount + Constants._nextSantaCoolTime[ageIndex];
+        _santaCoolTime = _moveCount + Constants._nextSantaCoolTime[PlaySceneUIController._sharedInstance.GetPlayAgeIndex()];
     }
 
     public void SetOnOffInput(bool enabled)

@@ -214,7 +214,7 @@ public class PlaySceneUIController : MonoBehaviour
         }
     }
 
-    private int GetPlayAgeIndex()
+    public int GetPlayAgeIndex()
     {
         if (GameDataManager.GetSharedInstance().GetSpeicalAdPlay())
             return 6;
