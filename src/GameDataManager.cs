@@ -138,8 +138,7 @@ public class GameDataManager : MonoBehaviour
         {
             Debug.Log("Data Exist");
             byte[] bytes = Convert.FromBase64String(PlayerPrefs.GetString("StageClearState"));
-            var data = (PlayerStatistics)ByteArrayToObject(bytes);
-            _playerStat = data;
+            _playerStat = (PlayerStatistics)ByteArrayToObject(bytes);
 
             // Older saves may hold fewer eras than Constants._ageCount. They are padded with
             // locked eras so index lookups up to _ageCount stay in range.
@@ -160,8 +159,7 @@ public class GameDataManager : MonoBehaviour
 
     public void OverwriteData(byte[] loadedData)
     {
-        var data = (PlayerStatistics)ByteArrayToObject(loadedData);
-        _playerStat = data;
+        _playerStat = (PlayerStatistics)ByteArrayToObject(loadedData);
 
         // Downloaded data gets the same padding as LoadData so era lists reach
         // Constants._ageCount.
@@ -201,9 +199,7 @@ public class GameDataManager : MonoBehaviour
             // start.
             memStream.Write(arrBytes, 0, arrBytes.Length);
             memStream.Seek(0, SeekOrigin.Begin);
-            object obj = (object)binForm.Deserialize(memStream);
-
-            return obj;
+            return binForm.Deserialize(memStream);
         }
     }
 
@@ -350,16 +346,16 @@ public class GameDataManager : MonoBehaviour
 
     #region CrossPromotion
 
-    public void Set2048TypcoonClicked(bool isClicked)
+    public void Set2048TycoonClicked(bool isClicked)
     {
         // The stored value is inverted: 0 means clicked and 1 means not clicked, so a missing key
         // (default 1) reads as not clicked. The getter must invert the same way.
         PlayerPrefs.SetInt("2048TycoonClicked_5", isClicked ? 0 : 1);
     }
 
-    public bool Get2048TypcoonClicked()
+    public bool Get2048TycoonClicked()
     {
-        // Reads the inverted value written by Set2048TypcoonClicked: only a stored 0 returns true.
+        // Reads the inverted value written by Set2048TycoonClicked: only a stored 0 returns true.
         return PlayerPrefs.GetInt("2048TycoonClicked_5", 1) == 1 ? false : true;
     }
 

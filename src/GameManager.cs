@@ -587,11 +587,11 @@ public class GameManager : MonoBehaviour
 
                         // Controller setting 1 hides the on-screen controller and 2 shows it; any
                         // other value leaves it unchanged.
-                        if (GameDataManager.GetSharedInstance().GetController() == 1)
+                        if (GameDataManager.GetSharedInstance().GetController() == (int)CONTROLLER.SWIPE)
                         {
                             ControllerManager._sharedInstance.SetVisible(false);
                         }
-                        else if (GameDataManager.GetSharedInstance().GetController() == 2)
+                        else if (GameDataManager.GetSharedInstance().GetController() == (int)CONTROLLER.DIRECTIONAL)
                         {
                             ControllerManager._sharedInstance.SetVisible(true);
                         }
@@ -623,8 +623,8 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            // The flag is set before the request, the same as on mobile, so the request is not
-            // sent again.
+            // The flag is set before the request, the same as on mobile, but this branch does not
+            // check it.
             GameDataManager.GetSharedInstance().SetIsLoadFromCloud(true);
 
             GameDataManager.GetSharedInstance().LoadGameDataFromServer(Constants._gameDataServerUrl, Constants._gameDataServerAppKey,
@@ -663,8 +663,7 @@ public class GameManager : MonoBehaviour
             yield break;
         }
 
-        string jsonString = www.text;
-        JsonObject jsonObject = MinimalJson.JsonObject.readFrom(jsonString);
+        JsonObject jsonObject = MinimalJson.JsonObject.readFrom(www.text);
 
         double lat = jsonObject.get("lat").asDouble();
         double lon = jsonObject.get("lon").asDouble();
@@ -694,7 +693,7 @@ public class GameManager : MonoBehaviour
         // Any value other than 1 turns off the comeback reminders in OnApplicationPause.
         _isPushEnable = obj.get("local_push").asInt();
 
-        // Stays 0 unless the platform field is read; a value of 0 never triggers the update popup.
+        // A value of 0 never triggers the update popup.
         int version = 0;
 
         // iOS reads its own field; every other platform, including the editor, reads the Android

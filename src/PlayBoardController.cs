@@ -239,7 +239,7 @@ public class PlayBoardController : MonoBehaviour
 
                 // Z is -29 + i + j*size, so every tile gets a distinct depth. For size 4, (0,0)
                 // gets -29 and (3,3) gets -14.
-                obj.transform.localPosition = new Vector3(posX + (i * _tileWidth * 0.5f), posY + (j * _tileHeight * 0.5f) + (i * _tileHeight * 0.5f), (float)(-29 + i + j * size));
+                obj.transform.localPosition = new Vector3(posX + (i * _tileWidth * 0.5f), posY + (j * _tileHeight * 0.5f) + (i * _tileHeight * 0.5f), -29 + i + j * size);
 
                 tileRow.Add(obj.GetComponent<TileController>());
             }
@@ -277,7 +277,7 @@ public class PlayBoardController : MonoBehaviour
         Debug.Log(GameDataManager.GetSharedInstance()._playerStat._selectedAgeIndex);
         int ageIndex;
         // The special ad mode forces age 6 and the China ad mode forces age 7, taking priority
-        // over the selected age. Every method below repeats this same choice.
+        // over the selected age. Most methods below repeat this same choice.
         if (GameDataManager.GetSharedInstance().GetSpeicalAdPlay())
             ageIndex = 6;
         else if(GameDataManager.GetSharedInstance().GetChinaAdPlay())
@@ -345,12 +345,12 @@ public class PlayBoardController : MonoBehaviour
         }
     }
 
-    private void SetOnContinuePopUpUI(int index, float delay)
+    private void SetOnContinuePopUpUI(int ageIndex, float delay)
     {
-        StartCoroutine(DelayContinuePopup(index, delay));
+        StartCoroutine(DelayContinuePopup(ageIndex, delay));
     }
 
-    private IEnumerator DelayContinuePopup(int index, float delay)
+    private IEnumerator DelayContinuePopup(int ageIndex, float delay)
     {
         yield return new WaitForSeconds(delay);
         // Yes restores the last snapshot. No discards the history and starts a fresh board the
@@ -370,7 +370,7 @@ public class PlayBoardController : MonoBehaviour
                     {
                         // In age 0, level 1 is not used on the board, so a stored level 1 is
                         // restored as level 2.
-                        if (index == 0 && buildingLevel == 1)//Stone Age + LV1
+                        if (ageIndex == 0 && buildingLevel == 1)//Stone Age + LV1
                         {
                             buildingLevel = 2;
                         }
@@ -396,7 +396,7 @@ public class PlayBoardController : MonoBehaviour
                 }
                 else
                 {
-                    if (index == 0)
+                    if (ageIndex == 0)
                     {
                         RandomConstructBuilding(2);
                         RandomConstructBuilding(2);
@@ -1191,8 +1191,8 @@ public class PlayBoardController : MonoBehaviour
             
         }
 
-        // _currentMaxLevel is the highest level this game. The camera zooms on a new top-level
-        // building, skipping it when the unlock popup will follow.
+        // _currentMaxLevel is the highest level this game. The camera zooms on each new top-level
+        // building.
         if (building.GetLevel() > _currentMaxLevel)
         {
             _currentMaxLevel = building.GetLevel();
@@ -1249,10 +1249,10 @@ public class PlayBoardController : MonoBehaviour
             }
         }
 
-        // The number of levels unlocked beyond the count held in _currentUnlockBuildingCount,
-        // shown on the building info button.
-        int curUnlockBuildingCount = GameDataManager.GetSharedInstance()._playerStat._unlockBuildingIndex[ageIndex] - GameDataManager.GetSharedInstance()._currentUnlockBuildingCount[ageIndex];
-        PlaySceneUIController._sharedInstance.SetBuildingInfoButton(GameDataManager.GetSharedInstance()._playerStat._unlockBuildingIndex[ageIndex] + 1, Constants._ageBuildingCount[ageIndex], curUnlockBuildingCount);
+        // The number of levels unlocked beyond the count held in _currentUnlockBuildingCount;
+        // the building info button shows its new mark while it is above 0.
+        int newUnlockCount = GameDataManager.GetSharedInstance()._playerStat._unlockBuildingIndex[ageIndex] - GameDataManager.GetSharedInstance()._currentUnlockBuildingCount[ageIndex];
+        PlaySceneUIController._sharedInstance.SetBuildingInfoButton(GameDataManager.GetSharedInstance()._playerStat._unlockBuildingIndex[ageIndex] + 1, Constants._ageBuildingCount[ageIndex], newUnlockCount);
     }
 
     private IEnumerator DelayOpenUnlockNewAgePopup()
@@ -1393,7 +1393,7 @@ public class PlayBoardController : MonoBehaviour
     {
         yield return new WaitForSeconds(3.0f);
 
-        int _missionBuildingCount = 0;
+        int missionBuildingCount = 0;
         if (ageIndex == 0 && GameDataManager.GetSharedInstance().GetEgyptMission1Clear() == 0)
         {
             for (int i = 0; i < _mapSize; i++)
@@ -1402,8 +1402,8 @@ public class PlayBoardController : MonoBehaviour
                 {
                     if (_tileList[i][j].GetBuilding() != null && _tileList[i][j].GetBuilding().GetLevel() == Constants._ageBuildingCount[ageIndex])
                     {
-                        _missionBuildingCount++;
-                        if (_missionBuildingCount == 2)
+                        missionBuildingCount++;
+                        if (missionBuildingCount == 2)
                         {
                             Debug.Log("!!");
                             GameDataManager.GetSharedInstance().SetEgyptMission1Clear(1);
@@ -1419,7 +1419,7 @@ public class PlayBoardController : MonoBehaviour
     {
         yield return new WaitForSeconds(3.0f);
 
-        int _missionBuildingCount = 0;
+        int missionBuildingCount = 0;
         if (ageIndex == 1 && GameDataManager.GetSharedInstance().GetChinaMission1Clear() == 0)
         {
             for (int i = 0; i < _mapSize; i++)
@@ -1428,8 +1428,8 @@ public class PlayBoardController : MonoBehaviour
                 {
                     if (_tileList[i][j].GetBuilding() != null && _tileList[i][j].GetBuilding().GetLevel() == Constants._ageBuildingCount[ageIndex])
                     {
-                        _missionBuildingCount++;
-                        if (_missionBuildingCount == 2)
+                        missionBuildingCount++;
+                        if (missionBuildingCount == 2)
                         {
                             GameDataManager.GetSharedInstance().SetChinaMission1Clear(1);
                             PlaySceneUIController._sharedInstance.SetOnOffChinaSelectUI();

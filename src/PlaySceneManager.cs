@@ -43,7 +43,7 @@ public class PlaySceneManager : MonoBehaviour
 		// Screens narrower than this aspect ratio get a larger orthographic size so the board
 		// still fits horizontally. For example, an aspect of 0.5 gives 6.67 + 0.0622 × 16 ≈ 7.67.
 		float needAspectRatio = 0.5622189f;
-		float myAspectRatio = (float)Screen.width * 1.0f / (float)Screen.height;
+		float myAspectRatio = (float)Screen.width / Screen.height;
 		if (needAspectRatio > myAspectRatio) {
 			_gameCameraSize = 6.67f + (needAspectRatio - myAspectRatio) * 16;
 			Camera.main.orthographicSize = _gameCameraSize;
@@ -67,7 +67,7 @@ public class PlaySceneManager : MonoBehaviour
 	void Start () {
         int ageIndex;
         // The special and China ad modes force age indices 6 and 7; this same selection is
-        // repeated in every method that needs the age.
+        // repeated in most methods that need the age.
         if (GameDataManager.GetSharedInstance().GetSpeicalAdPlay())
         {
             ageIndex = 6;
@@ -245,9 +245,9 @@ public class PlaySceneManager : MonoBehaviour
                 // dragging off a tile cancels it.
                 if (cols.Length > 0 && _touchedTile == cols[0].GetComponent<TileController>())
                 {
-                    // A level-up applies only when the tile has a building, that building is below
-                    // the age's top level, and its level does not exceed the highest unlocked
-                    // index plus one.
+                    // A level-up applies only when the tile has a building and that building's level
+                    // is below both the age's top level minus one and the highest unlocked index
+                    // plus one.
                     if (_touchedTile.GetBuilding() != null &&  // 선택한 타일에 건물이 있는 지
                         _touchedTile.GetBuilding().GetLevel() < Constants._ageBuildingCount[ageIndex] - 1 &&  // 건물의 레벨이 해당 시대의 최대 건물이 아닌지
                         _touchedTile.GetBuilding().GetLevel() < GameDataManager.GetSharedInstance()._playerStat._unlockBuildingIndex[ageIndex] + 1)  // 최대 건물이 아닌 건물 중 현재 해금된 건물을 초과한 건물이 아닌지
@@ -334,7 +334,7 @@ public class PlaySceneManager : MonoBehaviour
             // The 0.15 s wait lets the tiles finish sliding before new tiles are spawned.
             yield return new WaitForSeconds(0.15f);
 
-            if (GameDataManager.GetSharedInstance().GetController() == 1)
+            if (GameDataManager.GetSharedInstance().GetController() == (int)CONTROLLER.SWIPE)
             {
                 _isInputEnable = true;
             }
@@ -354,8 +354,7 @@ public class PlaySceneManager : MonoBehaviour
                 PlayBoardController._sharedInstance.Respawn(Random.Range(0, 100) < 90 ? 1 : 2);
             }
             
-            int score = PlayBoardController._sharedInstance.GetCurrentScore();
-            PlaySceneUIController._sharedInstance.SetScore(score);
+            PlaySceneUIController._sharedInstance.SetScore(PlayBoardController._sharedInstance.GetCurrentScore());
 
             if (PlayBoardController._sharedInstance.GetPrevStateCount() > 0)
             {
@@ -395,7 +394,7 @@ public class PlaySceneManager : MonoBehaviour
         }
         else
         {
-            if (GameDataManager.GetSharedInstance().GetController() == 1)
+            if (GameDataManager.GetSharedInstance().GetController() == (int)CONTROLLER.SWIPE)
             {
                 _isInputEnable = true;
             }
@@ -476,11 +475,11 @@ public class PlaySceneManager : MonoBehaviour
         PlaySceneUIController._sharedInstance.SetBestScore(GameDataManager.GetSharedInstance()._playerStat._bestScore);
         PlaySceneUIController._sharedInstance.SetScore(PlayBoardController._sharedInstance.GetCurrentScore());
 
-        if (GameDataManager.GetSharedInstance().GetController() == 1)
+        if (GameDataManager.GetSharedInstance().GetController() == (int)CONTROLLER.SWIPE)
         {
             ControllerManager._sharedInstance.SetVisible(false);
         }
-        else if (GameDataManager.GetSharedInstance().GetController() == 2)
+        else if (GameDataManager.GetSharedInstance().GetController() == (int)CONTROLLER.DIRECTIONAL)
         {
             ControllerManager._sharedInstance.SetVisible(true);
         }
@@ -521,7 +520,7 @@ public class PlaySceneManager : MonoBehaviour
         }
 
         // The gift popup is offered only on a fresh board, with at most one saved state, and once
-        // more than four buildings are unlocked.
+        // the highest unlocked index is above 4.
         if (PlayBoardController._sharedInstance.GetPrevStateCount() <= 1 && GameDataManager.GetSharedInstance()._playerStat._unlockBuildingIndex[ageIndex] > 4)
         {
             StartCoroutine(DelayShowAdPopup());
@@ -647,10 +646,10 @@ public class PlaySceneManager : MonoBehaviour
         PopupUIController._sharedInstance.SetOnPopupUI(LocalizationManager.GetSharedInstance().GetLocalizedString("Pop_Ads_Title"),
                                                        LocalizationManager.GetSharedInstance().GetLocalizedString("Pop_Ads_Text"),
                                                        "Pop_Restart_Yes",
-                                                       (PopupUIController.VoidCallback)null);
+                                                       null);
     }
 
-	public void SetZoom (Transform parentTransform, bool isGetItemPopup) {
+	public void SetZoom (Transform buildingTransform, bool isGetItemPopup) {
         int ageIndex;
         if (GameDataManager.GetSharedInstance().GetSpeicalAdPlay())
         {
@@ -709,10 +708,10 @@ public class PlaySceneManager : MonoBehaviour
         // The ad balloon is cancelled so it does not show over the wonder zoom.
         PlaySceneUIController._sharedInstance.AdBalloonCancel();
 
-        StartCoroutine(SetZoomCoroutine(parentTransform, isGetItemPopup));
+        StartCoroutine(SetZoomCoroutine(buildingTransform, isGetItemPopup));
 	}
 
-	IEnumerator SetZoomCoroutine (Transform parentTransform, bool isGetItemPopup) {
+	IEnumerator SetZoomCoroutine (Transform buildingTransform, bool isGetItemPopup) {
         int ageIndex;
         if (GameDataManager.GetSharedInstance().GetSpeicalAdPlay())
         {
@@ -730,21 +729,21 @@ public class PlaySceneManager : MonoBehaviour
 		// 화면이 모두 그려지고 팝업이 노출되도록 프레임 시간 필요
 		yield return new WaitForSeconds(0.15f);
 		
-		float _startTime = 0f;
-		float _duration = 1f;
+		float elapsedTime = 0f;
+		float duration = 1f;
 
 		Vector3 startPos = Camera.main.transform.position;
 
-		while (_startTime < _duration) {
+		while (elapsedTime < duration) {
 			// The target position is recomputed on every frame in case the building moves. Age 4
 			// frames the building 2 units higher instead of 1.
-			Vector3 endPos = new Vector3(parentTransform.position.x, (ageIndex == 4 ? parentTransform.position.y + 2f : parentTransform.position.y + 1f), -10f);
+			Vector3 endPos = new Vector3(buildingTransform.position.x, (ageIndex == 4 ? buildingTransform.position.y + 2f : buildingTransform.position.y + 1f), -10f);
 
-			Camera.main.transform.position = new Vector3(easeInOutQuad(startPos.x, endPos.x, _startTime), easeInOutQuad(startPos.y, endPos.y, _startTime), -10f);
+			Camera.main.transform.position = new Vector3(easeInOutQuad(startPos.x, endPos.x, elapsedTime), easeInOutQuad(startPos.y, endPos.y, elapsedTime), -10f);
 			// Time is fed straight into the ease as a fraction of 1, so this relies on the
 			// duration being exactly 1 second.
-			Camera.main.orthographicSize = easeInOutQuad(_gameCameraSize, _zoomCameraSize, _startTime);
-			_startTime += Time.deltaTime;
+			Camera.main.orthographicSize = easeInOutQuad(_gameCameraSize, _zoomCameraSize, elapsedTime);
+			elapsedTime += Time.deltaTime;
 
 			yield return null;
 		}
@@ -762,14 +761,14 @@ public class PlaySceneManager : MonoBehaviour
 		}
 
         iTween.MoveTo(Camera.main.gameObject, iTween.Hash("position", new Vector3(0f, 0f, -10f), "time", 0.3f, "easetype", iTween.EaseType.easeInOutQuad.ToString()));
-        _startTime = 0f;
+        elapsedTime = 0f;
 
-        while (_startTime < 0.3f)
+        while (elapsedTime < 0.3f)
         {
             // The factor 3.33333 maps the 0.3 s window onto the 0 to 1 range, so this size ease
             // runs in step with the 0.3 s iTween move.
-            Camera.main.orthographicSize = easeInOutQuad(_zoomCameraSize, _gameCameraSize, _startTime * 3.33333f);
-            _startTime += Time.deltaTime;
+            Camera.main.orthographicSize = easeInOutQuad(_zoomCameraSize, _gameCameraSize, elapsedTime * 3.33333f);
+            elapsedTime += Time.deltaTime;
 
             yield return null;
         }
