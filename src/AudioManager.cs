@@ -52,8 +52,7 @@ public class AudioManager : MonoBehaviour
     //2D 사운드
     public AudioClip Add2DAudioClip(string audioClipName, string key, float volume, bool isLoop = false)
     {
-        AudioClip audioClip = null;
-        audioClip = (AudioClip)Resources.Load(audioClipName);
+        AudioClip audioClip = (AudioClip)Resources.Load(audioClipName);
 
         GameObject newAudioClipObj = new GameObject("AudioSource_" + key);
         newAudioClipObj.AddComponent< AudioSource >();
@@ -83,8 +82,7 @@ public class AudioManager : MonoBehaviour
 
     public AudioSource AddBgmAudioClip(string audioClipName, bool isLoop = false)
     {
-        AudioClip audioClip = null;
-        audioClip = (AudioClip)Resources.Load(audioClipName);
+        AudioClip audioClip = (AudioClip)Resources.Load(audioClipName);
 
         GameObject newAudioClipObj = new GameObject();
         newAudioClipObj.AddComponent< AudioSource >();
@@ -160,8 +158,7 @@ public class AudioManager : MonoBehaviour
 	//3D 사운드
 	public void Add3DAudioClip(string audioClipName, string key, Vector3 position, float volume, bool isLoop = false)
 	{
-		AudioClip audioClip = null;
-		audioClip = (AudioClip)Resources.Load(audioClipName);
+		AudioClip audioClip = (AudioClip)Resources.Load(audioClipName);
         
 		GameObject newAudioClipObj = new GameObject();
 		newAudioClipObj.AddComponent< AudioSource >();
@@ -178,8 +175,7 @@ public class AudioManager : MonoBehaviour
 
     public AudioSource Add3DAudioClip(string audioClipName, string key, Transform parent, float volume, float fadeOutDistance = 100, bool isLoop = false)
     {
-        AudioClip audioClip = null;
-        audioClip = (AudioClip)Resources.Load(audioClipName);
+        AudioClip audioClip = (AudioClip)Resources.Load(audioClipName);
 
         GameObject newAudioClipObj = new GameObject();
         newAudioClipObj.AddComponent< AudioSource >();
@@ -206,8 +202,8 @@ public class AudioManager : MonoBehaviour
     //간단 Sound 관리
     public void PlaySimpleSound(string path, float vol = 1f, bool ignoreListenerVolume = false)
     {
-        AudioClip _Clip = (AudioClip)Resources.Load(path);
-        PlaySimpleSound(_Clip, vol, ignoreListenerVolume);
+        AudioClip clip = (AudioClip)Resources.Load(path);
+        PlaySimpleSound(clip, vol, ignoreListenerVolume);
     }
 
     public void PlaySimpleSound(AudioClip audioClip, float vol, bool ignoreListenerVolume = false)
@@ -228,20 +224,20 @@ public class AudioManager : MonoBehaviour
 
     public void PlaySimple3DSound(string path, Vector3 pos)
     {
-        AudioClip _Clip = (AudioClip)Resources.Load(path);
+        AudioClip clip = (AudioClip)Resources.Load(path);
         GameObject tempGo = new GameObject();   
         tempGo.AddComponent<AudioSource>();
-        tempGo.GetComponent<AudioSource>().clip = _Clip;
+        tempGo.GetComponent<AudioSource>().clip = clip;
         tempGo.GetComponent<AudioSource>().loop = false;
         tempGo.transform.position = pos;
 
         tempGo.GetComponent<AudioSource>().Play();
 
         // The temporary object lives one second past the clip length before it is destroyed.
-        StartCoroutine(Remove3DSountObject(tempGo, _Clip.length + 1));
+        StartCoroutine(Remove3DSoundObject(tempGo, clip.length + 1));
     }
 
-    IEnumerator Remove3DSountObject(GameObject go, float delay)
+    IEnumerator Remove3DSoundObject(GameObject go, float delay)
     {
         yield return new WaitForSeconds(delay);
         Destroy(go);
@@ -249,29 +245,29 @@ public class AudioManager : MonoBehaviour
 
     public AudioClip PlayAudioSource(string key)
     {
-        AudioSource _audioSource = _audioSourceDictionary[key];
+        AudioSource audioSource = _audioSourceDictionary[key];
 
-        if (_audioSource.clip == null)
+        if (audioSource.clip == null)
         {
             Debug.Log("key : " + key + "\tAudioClip is null");
             return null;
         }
 
-        _audioSource.Play();
-        return _audioSource.clip;
+        audioSource.Play();
+        return audioSource.clip;
     }
 
     public void PauseAudioSource(string key)
     {
-        AudioSource _audioSource = _audioSourceDictionary[key];
+        AudioSource audioSource = _audioSourceDictionary[key];
 
-        if (_audioSource.clip == null)
+        if (audioSource.clip == null)
         {
             Debug.Log("key : " + key + "\tAudioClip is null");
             return;
         }
 
-        _audioSource.Pause();
+        audioSource.Pause();
     }
 
     public void PlayBGM(int index, float pitch = 1f)
@@ -380,67 +376,67 @@ public class AudioManager : MonoBehaviour
 
     public void StopAudioSource(string key)
     {
-        AudioSource _audioSource = _audioSourceDictionary[key];
+        AudioSource audioSource = _audioSourceDictionary[key];
 
-        if (_audioSource.clip == null)
+        if (audioSource.clip == null)
         {
             Debug.Log("key : " + key + "\tAudioClip is null");
             return;
         }
-        _audioSource.Stop();
+        audioSource.Stop();
     }
 
     public bool GetIsAudioSourcePlaying(string key)
     {
-        AudioSource _audioSource = _audioSourceDictionary[key];
+        AudioSource audioSource = _audioSourceDictionary[key];
 
-        if (_audioSource.clip == null)
+        if (audioSource.clip == null)
         {
             Debug.Log("key : " + key + "\tAudioClip is null");
             return false;
         }
 
-        return _audioSource.isPlaying;
+        return audioSource.isPlaying;
     }
 
     public void SetVolume(string key, float volume)
     {
-        AudioSource _audioSource = _audioSourceDictionary[key];
+        AudioSource audioSource = _audioSourceDictionary[key];
 
-        if (_audioSource.clip == null)
+        if (audioSource.clip == null)
         {
             Debug.Log("key : " + key + "\tAudioClip is null");
             return;
         }
 
-        _audioSource.volume = volume;
+        audioSource.volume = volume;
     }
 
 
     public void SetPitch(string key, float pitch)
     {
-        AudioSource _audioSource = _audioSourceDictionary[key];
+        AudioSource audioSource = _audioSourceDictionary[key];
 
-        if (_audioSource.clip == null)
+        if (audioSource.clip == null)
         {
             Debug.Log("key : " + key + "\tAudioClip is null");
             return;
         }
 
-        _audioSource.pitch = pitch;
+        audioSource.pitch = pitch;
     }
 
     public void SetLoop(string key, bool isLooping)
     {
-        AudioSource _audioSource = _audioSourceDictionary[key];
+        AudioSource audioSource = _audioSourceDictionary[key];
 
-        if (_audioSource.clip == null)
+        if (audioSource.clip == null)
         {
             Debug.Log("key : " + key + "\tAudioClip is null");
             return;
         }
 
-        _audioSource.loop = isLooping;
+        audioSource.loop = isLooping;
     }
 
     //리스너 Volume
