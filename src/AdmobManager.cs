@@ -59,7 +59,7 @@ public class AdmobManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // Set before Initialize so the app keeps running while in the background on iOS.
+        // Set before Initialize so the game is not paused on iOS while a full-screen ad shows.
         MobileAds.SetiOSAppPauseOnBackground(false);
 
 		// Initialize the Google Mobile Ads SDK.
@@ -224,7 +224,7 @@ public class AdmobManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Exactly one of finish or failed runs if the video cannot show. The callbacks are stored only
+    /// If no video is loaded, only the failed callback runs, right away. The callbacks are stored only
     /// when a video is loaded, so a stale set from an earlier call stays in place when it is not.
     /// </summary>
     public void ShowVideoAds(VoidCallback finishCallback, VoidCallback closeCallback, VoidCallback failedCallback)

@@ -9,7 +9,7 @@ public class AgeSelectPopupUIController : MonoBehaviour {
 
 	Image _selectedImage;
 
-	bool _isAgePopUIOn = false;
+	bool _isAgePopupOn = false;
 
 	private void Awake()
 	{
@@ -49,12 +49,12 @@ public class AgeSelectPopupUIController : MonoBehaviour {
 	
 	public void SetAgePopupOnOff(bool onOff)
 	{
-		_isAgePopUIOn = onOff;
+		_isAgePopupOn = onOff;
 	}
 
 	public bool GetAgePopupOnOff()
 	{
-		return _isAgePopUIOn;
+		return _isAgePopupOn;
 	}
 
 	public void SetAgeButtonState()

@@ -111,10 +111,10 @@ public class ChinaMissionPopupUIController : MonoBehaviour {
 			_adPlayButton.gameObject.SetActive(false);
 			_buySpecialAgeButton.transform.localPosition = new Vector3(203.5F, -330, 0);
 		}
-		int mission = 0;
+		int clearCount = 0;
 		if (GameDataManager.GetSharedInstance().GetChinaMission1Clear() == 1) {
 			_mission1Check.gameObject.SetActive(true);
-			mission += 1;
+			clearCount += 1;
 		}
 		// Any count outside 1 to 5 leaves the progress text as it is in the scene.
 		switch (GameDataManager.GetSharedInstance().GetBalloonClickedCount()) {
@@ -137,11 +137,11 @@ public class ChinaMissionPopupUIController : MonoBehaviour {
 
 		if (GameDataManager.GetSharedInstance().GetChinaMission2Clear() == 1) {
 			_mission2Check.gameObject.SetActive(true);
-			mission += 1;
+			clearCount += 1;
 		}
 
 		// With no mission cleared, the count text and fill amount keep their scene values.
-		switch (mission) {
+		switch (clearCount) {
 			case 1:
 				_missionClearCount.text = "1/2";
 				_specialAgeProgress.fillAmount = 0.5F;
@@ -154,7 +154,7 @@ public class ChinaMissionPopupUIController : MonoBehaviour {
 
 		// Once both missions are cleared, the ad-play flag is dropped and age 7 is permanently
 		// unlocked and saved. This runs again each time the popup is set up.
-		if (mission == 2) {
+		if (clearCount == 2) {
 			GameDataManager.GetSharedInstance().SetChinaAdPlay(false);
 			GameDataManager.GetSharedInstance()._playerStat._isAgeUnlock[7] = true;
 			GameDataManager.GetSharedInstance().SetIsUnlockNewAge(7, true);

@@ -25,8 +25,6 @@ public class DailyBonusUIController : MonoBehaviour {
         _itemIconImage = transform.Find("BackgroundImage/IconImage").GetComponent<Image>();
         _scriptText = transform.Find("BackgroundImage/ScriptText").GetComponent<Text>();
 
-        int dailyBonusCount = PlayerPrefs.GetInt("DailyBonusCount", 0);
-
         // The rewards were added to player stats when the popup opened. OK pushes the new counts
         // to the play scene item labels, hides the popup and drops the back button handler added
         // in SetOnOff(true).
@@ -62,10 +60,10 @@ public class DailyBonusUIController : MonoBehaviour {
         else
             savedDT = DateTime.Parse(savedDateTime);
 
-        DateTime targetDT_1 = savedDT.AddDays(1);
+        DateTime nextBonusDay = savedDT.AddDays(1);
 
         // Not -1 means today is on or after the day after the saved one.
-        if(DateTime.Compare(DateTime.Today, targetDT_1) != -1)
+        if(DateTime.Compare(DateTime.Today, nextBonusDay) != -1)
         {
             // DateTime.Today is midnight, so the stored time is always 00:00:00 and the time of
             // day never delays the next bonus.

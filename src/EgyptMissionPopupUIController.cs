@@ -133,11 +133,11 @@ public class EgyptMissionPopupUIController : MonoBehaviour {
         }
 
         // Mission 1 CHeck 
-        int temp = 0;
+        int clearCount = 0;
         if(GameDataManager.GetSharedInstance().GetEgyptMission1Clear() == 1)
         {
             _mission1Check.gameObject.SetActive(true);
-            temp++;
+            clearCount++;
         }
 
         // Mission 2 Check
@@ -163,10 +163,10 @@ public class EgyptMissionPopupUIController : MonoBehaviour {
         if(GameDataManager.GetSharedInstance().GetEgyptMission3Clear() == 1)
         {
             _mission3Check.gameObject.SetActive(true);
-            temp++;
+            clearCount++;
         }
 
-        switch(temp)
+        switch(clearCount)
         {
             case 1:
             _missionClearCount.text = "1/2";
@@ -180,7 +180,7 @@ public class EgyptMissionPopupUIController : MonoBehaviour {
 
         // Both missions cleared unlocks age 6 for good and swaps buy for play. This runs on every
         // call while both stay cleared, so the new-age flag is set again each time.
-        if(temp == 2)
+        if(clearCount == 2)
         {
             GameDataManager.GetSharedInstance().SetSpeicalAdPlay(false);
 
@@ -248,8 +248,8 @@ public class EgyptMissionPopupUIController : MonoBehaviour {
                 }
                 else
                 {
-                    // The first callback starts the ad-reward play. The second only lifts the
-                    // loading overlay. The third also shows the ads popup.
+                    // The first callback starts the ad-reward play. The second defers the
+                    // interstitial and lifts the loading overlay. The third also shows the ads popup.
                     AdmobManager.GetSharedInstance().ShowVideoAds(() => {
                         PlaySceneUIController._sharedInstance.SetOnOffSpecialAgeSelectUI(false);
                         GameDataManager.GetSharedInstance().SetSpeicalAdPlay(true);
@@ -329,12 +329,12 @@ public class EgyptMissionPopupUIController : MonoBehaviour {
         });
     }
 
-    public void SetEgpytMissionPopupOnOff(bool onOff)
+    public void SetEgyptMissionPopupOnOff(bool onOff)
     {
         _isMissionPopUpUIOn = onOff;
     }
 
-    public bool GetEgpytMissionPopupOnOff()
+    public bool GetEgyptMissionPopupOnOff()
     {
         return _isMissionPopUpUIOn;
     }
@@ -344,7 +344,7 @@ public class EgyptMissionPopupUIController : MonoBehaviour {
     /// </summary>
     public void SetVisiblePopUp(bool isVisible)
     {
-        this.SetEgpytMissionPopupOnOff(isVisible);
+        this.SetEgyptMissionPopupOnOff(isVisible);
         this.gameObject.SetActive(isVisible);
     }
 }

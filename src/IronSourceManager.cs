@@ -221,9 +221,9 @@ public class IronSourceManager : MonoBehaviour
         SetOnOffSound(true);
     }
 
-    private void RewardedVideoAdClickedEvent(IronSourcePlacement ssp)
+    private void RewardedVideoAdClickedEvent(IronSourcePlacement placement)
     {
-        Debug.Log("unity-script: I got RewardedVideoAdClickedEvent, name = " + ssp.getRewardName());
+        Debug.Log("unity-script: I got RewardedVideoAdClickedEvent, name = " + placement.getRewardName());
     }
 
     // 전면광고

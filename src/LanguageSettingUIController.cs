@@ -32,9 +32,9 @@ public class LanguageSettingUIController : MonoBehaviour
         _sharedInstance = null;
     }
 
-    private void AddLanguageButtonListener(Button bt, int index)
+    private void AddLanguageButtonListener(Button button, int index)
     {
-        bt.onClick.AddListener(() =>
+        button.onClick.AddListener(() =>
         {
             AudioManager.GetSharedInstance().PlaySimpleSound("Sounds/SFX/button");
             LocalizationManager.GetSharedInstance().LoadScript(index);

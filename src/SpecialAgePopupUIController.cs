@@ -32,7 +32,7 @@ public class SpecialAgePopupUIController : MonoBehaviour
     }
 
     /// <summary>
-    /// The mission popups never hide themselves, so they are hidden here once every popup has run
+    /// The mission popups do not hide themselves at start, so they are hidden here once every popup has run
     /// its Awake.
     /// </summary>
     void Start()
