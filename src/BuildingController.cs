@@ -97,8 +97,8 @@ public class BuildingController : MonoBehaviour {
 		{
 			if (_isPyramid)
 			{
-				Transform bhParent = transform.Find("Pyramid");
-				Destroy(bhParent.gameObject);
+				Transform pyramid = transform.Find("Pyramid");
+				Destroy(pyramid.gameObject);
 				_isPyramid = false;
 			}
 		}
@@ -106,8 +106,7 @@ public class BuildingController : MonoBehaviour {
 
 	public Transform CheckPyramid()
 	{
-		Transform bhParent = transform.Find("Pyramid");
-		return bhParent;
+		return transform.Find("Pyramid");
 	}
 
 	public void SetBuildingColor(Color buildingColor)

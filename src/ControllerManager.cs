@@ -45,7 +45,7 @@ public class ControllerManager : MonoBehaviour {
 		
 	}
 
-    #region VirtultualPad
+    #region VirtualPad
     public GameObject GetVirtualPad() {
         return _virtualPad;
     }

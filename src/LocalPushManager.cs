@@ -62,14 +62,14 @@ public class LocalPushManager : MonoBehaviour {
 		}
 #elif UNITY_ANDROID
 		{
-			string sendMessage = string.Format("{0}/{1}/{2}/{3}/{4}", date.Year, date.Month, date.Day, date.Hour, date.Minute);
+			string fireDate = string.Format("{0}/{1}/{2}/{3}/{4}", date.Year, date.Month, date.Day, date.Hour, date.Minute);
 
 			int r = (int)(lollipopPushIconColor.r * 255);
 			int g = (int)(lollipopPushIconColor.g * 255);
 			int b = (int)(lollipopPushIconColor.b * 255);
 			int a = 255;
 
-			curActivity.Call("RegistLocalNotification", notificationId, notificationKey, title, text, sendMessage, a, r, g, b);
+			curActivity.Call("RegistLocalNotification", notificationId, notificationKey, title, text, fireDate, a, r, g, b);
 		}
 #endif
 	}

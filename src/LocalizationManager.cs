@@ -78,9 +78,9 @@ public class LocalizationManager : MonoBehaviour
 	/// Both Chinese variants and any unlisted index fall to the default case and get built-in Arial
 	/// for bold and light.
 	/// </summary>
-	public void LoadLocalFont(int localCode)
+	public void LoadLocalFont(int localIndex)
 	{
-		switch (localCode)
+		switch (localIndex)
 		{
 			case ((int)ArkLocalization.Local.English):
 			case ((int)ArkLocalization.Local.French):
@@ -179,7 +179,7 @@ public class LocalizationManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Any index not listed here maps to "eng", which becomes the English file and font fallback.
+	/// Any index not listed here maps to "eng", so the English file is loaded.
 	/// </summary>
 	public string LocalIndexToLocalCode(int index)
 	{

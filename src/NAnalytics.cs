@@ -63,8 +63,8 @@ public class NAnalytics : MonoBehaviour
 
 	void SendJsonRequest(string hostname, AnalyticsRequest request)
 	{
-		JsonObject r = request.GetRequestData ();
-		var bodyRaw = System.Text.Encoding.UTF8.GetBytes(r.ToString());
+		JsonObject requestData = request.GetRequestData ();
+		var bodyRaw = System.Text.Encoding.UTF8.GetBytes(requestData.ToString());
 
 		var headers = new Dictionary<string, string>();
 

@@ -28,8 +28,7 @@ public class WebProtocolManager : MonoBehaviour
 	{
 		GameObject go = new GameObject ();
 		go.name = "WebProtocolManager";
-		WebProtocolManager manager = go.AddComponent<WebProtocolManager>();
-		return manager;
+		return go.AddComponent<WebProtocolManager>();
 	}
 
 	/// <summary>
@@ -103,7 +102,7 @@ public class WebProtocolManager : MonoBehaviour
 		return true;
 	}
 
-    IEnumerator AsyncProtocol(string connectUrl, WWWForm addingForm)
+    IEnumerator AsyncProtocol(string connectUrl, WWWForm form)
 	{
 		Dictionary<string, string> header = Cookie.GetSharedInstance().GetCookie();
         WWW www = null;
@@ -111,12 +110,12 @@ public class WebProtocolManager : MonoBehaviour
 		if (header != null)
 		{
 			// send with cookie
-			www = new WWW (connectUrl, addingForm.data, header);
+			www = new WWW (connectUrl, form.data, header);
 		}
 		else 
 		{
-			// plain text cookie, This request is intended to receive sent the cookie for the first time.
-			www = new WWW (connectUrl, addingForm);
+			// no cookie yet: this request is meant to receive the cookie for the first time.
+			www = new WWW (connectUrl, form);
 		}
 
 		float progressTime = 0.0f;

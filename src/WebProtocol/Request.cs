@@ -16,8 +16,7 @@ namespace WebProtocol
 
 		public virtual JsonObject GetRequestData()
 		{
-			var requestData = new JsonObject();
-			return requestData;
+			return new JsonObject();
 		}
 
 		public virtual Response GetResponseInstance()
